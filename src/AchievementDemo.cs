@@ -1,0 +1,10 @@
+using MoreMountains.Tools;
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// Empty component; has no behaviour of its own.
+/// </summary>
+public class AchievementDemo : MonoBehaviour
+{
+}
