@@ -34,9 +34,9 @@ public class GameController : MonoBehaviour
 	private GameObject _water;
 
 	/// <summary>
-	/// Runs after the first scene loads, so stages start at 1.
+	/// Runs before the first scene loads, so stages start at 1.
 	/// </summary>
-	[RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType.AfterSceneLoad)]
+	[RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType.BeforeSceneLoad)]
 	static void Unload()
 	{
 		StageNumber = 1;
@@ -53,6 +53,7 @@ public class GameController : MonoBehaviour
 		_water.SetActive(false);
 
 		// Loads e.g. StageData/stage_02 when StageNumber is 2.
+		this.StageManager.Enemies = new List<GameObject>();
 		this.StageManager.Load(Path.Combine("StageData", string.Format("stage_{0:00}", StageNumber)));
 		InitializeGimmick();
 

@@ -167,6 +167,7 @@ public class StageManager : SerializedMonoBehaviour
         // Centres the camera on the stage, matching MwLevelManager.StageSize's half-cell left
         // shift.
         Camera.main.transform.position = FixedGrid(data.StageSize) / 2 + Vector3.left * 1f * 0.5f + Constant.CameraOffset;
+        MwLevelManager.StageSize = data.StageSize;
 
         LevelStart.transform.position = FixedGrid(data.Start);
         LevelGoal.transform.position = FixedGrid(data.Goal);

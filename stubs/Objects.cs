@@ -134,7 +134,8 @@ namespace UnityEngine
 			components.Add(component);
 		}
 
-		public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+		public T GetComponent<T>() => GetComponents<T>().FirstOrDefault();
+		public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
 
 		public static GameObject Find(string name) => Engine.Live.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 	}

@@ -1,9 +1,11 @@
 // Stand-in for the WindowRects desktop library: the desktop's windows and screens. It holds the
 // game's own window and the windows the host adds or moves; Rects filters them by class name as
 // the library filters the system's window list.
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace WindowRects
 {
@@ -52,6 +54,54 @@ namespace WindowRects
 		{
 			var screen = Screens.FirstOrDefault(s => s.Contains(x, y), Screens[0]);
 			return new Point(screen.Right, screen.Bottom);
+		}
+	}
+}
+
+namespace WindowRects
+{
+	/// <summary>
+	/// Connects the user32.dll stand-in (user32.c) to the desktop, so that FindWindow and MoveWindow
+	/// find and move its windows. A handle is the window's 1-based place in Desktop; 0 is none.
+	/// </summary>
+	public static unsafe class User32
+	{
+		[DllImport("user32.dll", EntryPoint = "user32_register", ExactSpelling = true)]
+		static extern void Register(void* findWindow, void* moveWindow);
+
+		static bool _registered;
+
+		public static void Connect()
+		{
+			if (!_registered)
+			{
+				Register((delegate* unmanaged<byte*, byte*, IntPtr>)&FindWindow, (delegate* unmanaged<IntPtr, int, int, int, int, int, int>)&MoveWindow);
+				_registered = true;
+			}
+		}
+
+		/// <summary>A null class name or title matches any window; the strings arrive as UTF-8.</summary>
+		[UnmanagedCallersOnly]
+		static IntPtr FindWindow(byte* className, byte* windowName)
+		{
+			string type = Marshal.PtrToStringUTF8((IntPtr)className), title = Marshal.PtrToStringUTF8((IntPtr)windowName);
+			int i = WindowRects.Desktop.FindIndex(w => (type == null || w.ClassName == type) && (title == null || w.Name == title));
+			return (IntPtr)(i + 1);
+		}
+
+		[UnmanagedCallersOnly]
+		static int MoveWindow(IntPtr handle, int x, int y, int width, int height, int repaint)
+		{
+			var window = WindowRects.Desktop.ElementAtOrDefault((int)handle - 1);
+			if (window == null)
+			{
+				return 0;
+			}
+			window.Left = x;
+			window.Top = y;
+			window.Width = width;
+			window.Height = height;
+			return 1;
 		}
 	}
 }
