@@ -17,8 +17,6 @@ namespace Example
 			var level = Level();
 			// Before the controller: its Awake loads the map, which needs the stage manager awake.
 			var stage = Map(level, sound);
-			// Stopgap: the host's coin event looks for "Coin(Clone)"; Map names this prefab "Coins".
-			stage.PlatformPrefabs[StageManager.Platform.Coins].name = "Coin";
 			Add<GameManager>("GameManager");
 			var canvas = Go("Canvas");
 			var coins = Add<CoinCounter>("CoinCounter", canvas.transform);
@@ -34,6 +32,9 @@ namespace Example
 			scaffold.AddComponent<BoxCollider2D>();
 			scaffold.AddComponent<SpriteRenderer>().sprite = new Sprite("scaffold");
 			scaffold.AddComponent<WindowScaffold>();
+			var laps = Laps(canvas.transform);
+			var water = Block("Water");
+			var bullet = Engine.Prefab(Block("Bullet"));
 			var game = Wire(Add<GameController>("GameController"), new
 			{
 				_localization = localization,
@@ -44,12 +45,12 @@ namespace Example
 				_pushButton = stage.Switch.GetComponent<PushButton>(),
 				SceneFader = fader,
 				WindowScaffoldPrefab = Engine.Prefab(scaffold),
-				_water = Block("Water"),
+				_water = water,
 				HintItems = hints,
-				LapSplit = Laps(canvas.transform),
+				LapSplit = laps,
 				_escapeHelp = helps[2].gameObject,
 				_waterSound = Sound("se_water"),
-				_bulletPrefab = Engine.Prefab(Block("Bullet")),
+				_bulletPrefab = bullet,
 				_cannon = stage.Cannon,
 				_bulletSound = Sound("se_bullet"),
 			});
@@ -94,6 +95,13 @@ namespace Example
 			var frame = Picture("ShowFrame", canvas.transform, "frame");
 			var saveLaptime = Ui("SaveLaptimeButton", canvas.transform, 1000, 100);
 			saveLaptime.AddComponent<Image>().sprite = new Sprite("save_laptime");
+			// Before the controller, as it is in the scene: the lap display's Start hides its coin
+			// text before the controller's Start asks whether it is visible.
+			var laps = Laps(canvas.transform);
+			var clear = Label("GameClearMessage", canvas.transform, "GAME CLEAR").gameObject;
+			var heart = Add<ParticleSystem>("HeartParticles");
+			var gallery = Picture("GalleryImage", frame);
+			var situation = Label("SituationText", frame);
 			var result = Wire(Add<ResultController>("ResultController"), new
 			{
 				_localization = localization,
@@ -105,16 +113,16 @@ namespace Example
 				SceneFader = fader,
 				JingleSound = Sound("se_jingle"),
 				CoinCountSound = Sound("se_coin_count"),
-				GameClearMessage = Label("GameClearMessage", canvas.transform, "GAME CLEAR").gameObject,
+				GameClearMessage = clear,
 				ControlHelps = helps,
 				NextHelp = helps[0],
 				BackToTitleHelp = helps[1],
-				_heartEffect = Add<ParticleSystem>("HeartParticles"),
+				_heartEffect = heart,
 				_charmSound = Sound("se_charm"),
 				_showFrame = frame.gameObject,
-				_galleryImage = Picture("GalleryImage", frame),
-				_situationText = Label("SituationText", frame),
-				LapSplit = Laps(canvas.transform),
+				_galleryImage = gallery,
+				_situationText = situation,
+				LapSplit = laps,
 				_gallerySprites = new List<Sprite> { new Sprite("gallery_1"), new Sprite("gallery_2") },
 				_saveLaptimeButton = saveLaptime,
 			});

@@ -182,15 +182,17 @@ namespace Example
 			{
 				case "coin":
 					// The player touches a coin: it goes, and the engine adds a point.
-					var coin = Engine.Live.FirstOrDefault(o => o.name == "Coin(Clone)" && o.activeInHierarchy);
+					var coin = Engine.Live.FirstOrDefault(o => o.name == "Coins(Clone)" && o.activeInHierarchy);
 					if (coin)
 					{
 						coin.SetActive(false);
 						GameObject.Find("GameManager").GetComponent<GameManager>().AddPoints(1);
 					}
+					Engine.Frame();
 					break;
 				case "key":
 					goal.KeyItem.SetActive(false);
+					Engine.Frame();
 					break;
 				case "stomp":
 					// The player falls onto the switch from above in a jump.

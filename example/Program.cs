@@ -15,7 +15,14 @@ namespace Example
 			string line;
 			while (!UnityEngine.Engine.QuitRequested && (line = Console.ReadLine()) != null)
 			{
-				Host.Command(line);
+				try
+				{
+					Host.Command(line);
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine($"cannot {line}: {e.Message}");
+				}
 			}
 		}
 	}

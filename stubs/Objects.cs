@@ -182,9 +182,24 @@ namespace UnityEngine
 	public class Transform : Component
 	{
 		Transform _parent;
+
+		Vector3 _position;
 		internal List<Transform> children = new List<Transform>();
 
-		public Vector3 position { get; set; }
+		/// <summary>Children move with their parent.</summary>
+		public Vector3 position
+		{
+			get => _position;
+			set
+			{
+				var delta = value - _position;
+				_position = value;
+				foreach (var child in children)
+				{
+					child.position += delta;
+				}
+			}
+		}
 		public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
 		public Vector3 localEulerAngles { get; set; }
 		public Transform parent { get => _parent; set => SetParent(value); }
