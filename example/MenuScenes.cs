@@ -22,53 +22,29 @@ namespace Example
 			var map = Map(Level(), sound);
 			var canvas = Go("Canvas");
 			canvas.transform.localScale = new Vector3(0.5f, 0.5f, 1);
-			var menuItems = Go("MenuItems", canvas.transform);
-			var stageSelectItems = Go("StageSelectItems", canvas.transform);
-			var settingItems = Go("SettingItems", canvas.transform);
-			var menuButtons = Column(menuItems.transform, 520, "StartButton", "StageSelectButton", "SettingsButton", "QuitButton");
-			var labels = new[] { "Title.Start", "Title.StageSelect", "Title.Settings", "Title.Quit" };
-			for (int i = 0; i < labels.Length; i++)
-			{
-				Label(menuButtons[i].name + "Label", menuButtons[i], labels[i], true);
-			}
-			var stageRows = Column(stageSelectItems.transform, 520, "StageRow", "StageSelectBack");
-			Label("StageSelectBackLabel", stageRows[1], "Title.Back", true);
-			var stageGroup = Go("StageNumbers", stageSelectItems.transform).AddComponent<ToggleGroup>();
-			var stageNumbers = Enumerable.Range(0, 2).Select(i => Toggle("Stage" + (i + 1), stageGroup, stageGroup, 780 + 120 * i, 600)).ToList();
-			stageNumbers[0].isOn = true;
-			var settingsRows = Column(settingItems.transform, 520, "MusicRow", "SoundEffectsRow", "SettingsBack");
-			Label("MusicLabel", settingsRows[0], "Title.Music", true);
-			Label("SoundEffectsLabel", settingsRows[1], "Title.SoundEffects", true);
-			Label("SettingsBackLabel", settingsRows[2], "Title.Back", true);
-			var volumes = new[] { "Music", "SoundEffects" }.Select(n =>
-			{
-				var volume = Add<VolumeControl>(n + "Volume", settingItems.transform);
-				volume.ValueText = Label(n + "Value", volume);
-				return volume;
-			}).ToList();
-			var rta = Toggle("RtaCheckbox", canvas.transform, null, 1000, 100, "Title.Rta");
+			var menu = TitleMenu(canvas, "StartButton", "StageSelectButton", "SettingsButton", "QuitButton");
 			var title = Wire(Add<TitleController>("TitleController"), new
 			{
 				_localization = localization,
 				_soundManager = sound,
 				StageManager = map,
-				MenuButtons = menuButtons,
-				StageSelectButtons = stageRows,
-				SettingsButtons = settingsRows,
-				StageNumberToggles = stageNumbers,
-				VolumeControls = volumes,
-				MenuIcon = Picture("MenuIcon", canvas.transform, "menu_icon").gameObject,
+				MenuButtons = menu.Buttons,
+				StageSelectButtons = menu.StageRows,
+				SettingsButtons = menu.SettingsRows,
+				StageNumberToggles = menu.StageNumbers,
+				VolumeControls = menu.Volumes,
+				MenuIcon = menu.Icon,
 				_sceneFader = fader,
 				SelectionChangedSound = Sound("se_select"),
 				DecideSound = Sound("se_decide"),
 				VersionText = Label("Version", canvas.transform),
 				LapSplit = Laps(canvas.transform),
-				MenuItems = menuItems,
-				StageSelectItems = stageSelectItems,
-				SettingItems = settingItems,
-				_rtaCheckbox = rta,
+				MenuItems = menu.Items,
+				StageSelectItems = menu.StageSelectItems,
+				SettingItems = menu.SettingItems,
+				_rtaCheckbox = menu.Rta,
 			});
-			Host.Clicks[rta.gameObject] = title.RtaToggleChanged;
+			Host.Clicks[menu.Rta.gameObject] = title.RtaToggleChanged;
 		}
 
 		static void TrialEnding()

@@ -264,62 +264,76 @@ namespace Example
 			Add<ScreenResolutionChanger>("ScreenResolutionChanger");
 		}
 
+		/// <summary>A title menu's items: the main column, stage select with the stage numbers, settings with the volumes.</summary>
+		class Menu
+		{
+			public GameObject Items, StageSelectItems, SettingItems, Icon;
+			public List<Toggle> Buttons, StageRows, StageNumbers, SettingsRows;
+			public List<VolumeControl> Volumes;
+			public Toggle Rta;
+		}
+
+		/// <summary>The menu's items on a canvas; each main button is labelled by the key Title.&lt;name without "Button"&gt;.</summary>
+		static Menu TitleMenu(GameObject canvas, params string[] buttons)
+		{
+			var menu = new Menu
+			{
+				Items = Go("MenuItems", canvas.transform),
+				StageSelectItems = Go("StageSelectItems", canvas.transform),
+				SettingItems = Go("SettingItems", canvas.transform),
+			};
+			menu.Buttons = Column(menu.Items.transform, 520, buttons);
+			foreach (var button in menu.Buttons)
+			{
+				Label(button.name + "Label", button, "Title." + button.name.Replace("Button", ""), true);
+			}
+			menu.StageRows = Column(menu.StageSelectItems.transform, 520, "StageRow", "StageSelectBack");
+			Label("StageSelectBackLabel", menu.StageRows[1], "Title.Back", true);
+			var stageGroup = Go("StageNumbers", menu.StageSelectItems.transform).AddComponent<ToggleGroup>();
+			menu.StageNumbers = Enumerable.Range(0, 2).Select(i => Toggle("Stage" + (i + 1), stageGroup, stageGroup, 780 + 120 * i, 600)).ToList();
+			menu.StageNumbers[0].isOn = true;
+			menu.SettingsRows = Column(menu.SettingItems.transform, 520, "MusicRow", "SoundEffectsRow", "SettingsBack");
+			Label("MusicLabel", menu.SettingsRows[0], "Title.Music", true);
+			Label("SoundEffectsLabel", menu.SettingsRows[1], "Title.SoundEffects", true);
+			Label("SettingsBackLabel", menu.SettingsRows[2], "Title.Back", true);
+			menu.Volumes = new[] { "Music", "SoundEffects" }.Select(n =>
+			{
+				var volume = Add<VolumeControl>(n + "Volume", menu.SettingItems.transform);
+				volume.ValueText = Label(n + "Value", volume);
+				return volume;
+			}).ToList();
+			menu.Icon = Picture("MenuIcon", canvas.transform, "menu_icon").gameObject;
+			menu.Rta = Toggle("RtaCheckbox", canvas.transform, null, 1000, 100, "Title.Rta");
+			return menu;
+		}
+
 		static void SexyTitle()
 		{
 			var (localization, sound, fader) = Common();
 			var canvas = Go("Canvas");
-			var menuItems = Go("MenuItems", canvas.transform);
-			var stageSelectItems = Go("StageSelectItems", canvas.transform);
-			var settingItems = Go("SettingItems", canvas.transform);
-			var menuButtons = Column(menuItems.transform, 520, "StartButton", "StageSelectButton", "GalleryButton", "SettingsButton", "QuitButton");
-			var labels = new[] { "Title.Start", "Title.StageSelect", "Title.Gallery", "Title.Settings", "Title.Quit" };
-			for (int i = 0; i < labels.Length; i++)
-			{
-				Label(menuButtons[i].name + "Label", menuButtons[i], labels[i], true);
-			}
-			var stageRows = Column(stageSelectItems.transform, 520, "StageRow", "StageSelectBack");
-			Label("StageSelectBackLabel", stageRows[1], "Title.Back", true);
-			var stageNumbers = new List<Toggle>();
-			var stageGroup = Go("StageNumbers", stageSelectItems.transform).AddComponent<ToggleGroup>();
-			for (int i = 0; i < 2; i++)
-			{
-				stageNumbers.Add(Toggle("Stage" + (i + 1), stageGroup, stageGroup, 780 + 120 * i, 600));
-			}
-			stageNumbers[0].isOn = true;
-			var settingsRows = Column(settingItems.transform, 520, "MusicRow", "SoundEffectsRow", "SettingsBack");
-			Label("MusicLabel", settingsRows[0], "Title.Music", true);
-			Label("SoundEffectsLabel", settingsRows[1], "Title.SoundEffects", true);
-			Label("SettingsBackLabel", settingsRows[2], "Title.Back", true);
-			var volumes = new[] { "Music", "SoundEffects" }.Select(n =>
-			{
-				var volume = Add<VolumeControl>(n + "Volume", settingItems.transform);
-				volume.ValueText = Label(n + "Value", volume);
-				return volume;
-			}).ToList();
-			var menuIcon = Picture("MenuIcon", canvas.transform, "menu_icon").gameObject;
-			var rta = Toggle("RtaCheckbox", canvas.transform, null, 1000, 100, "Title.Rta");
+			var menu = TitleMenu(canvas, "StartButton", "StageSelectButton", "GalleryButton", "SettingsButton", "QuitButton");
 			var title = Wire(Add<global::SexyTitle>("SexyTitle"), new
 			{
 				_localization = localization,
 				_soundManager = sound,
-				_menuButtons = menuButtons,
-				_stageSelectButtons = stageRows,
-				_settingsButtons = settingsRows,
-				_stageNumberToggles = stageNumbers,
-				_volumeControls = volumes,
-				_menuIcon = menuIcon,
+				_menuButtons = menu.Buttons,
+				_stageSelectButtons = menu.StageRows,
+				_settingsButtons = menu.SettingsRows,
+				_stageNumberToggles = menu.StageNumbers,
+				_volumeControls = menu.Volumes,
+				_menuIcon = menu.Icon,
 				_sceneFader = fader,
 				_selectionChangedSound = Sound("se_select"),
 				_decideSound = Sound("se_decide"),
 				_versionText = Label("Version", canvas.transform),
 				_lapSplit = Laps(canvas.transform),
-				_menuItems = menuItems,
-				_stageSelectItems = stageSelectItems,
-				_settingItems = settingItems,
-				_rtaCheckbox = rta,
+				_menuItems = menu.Items,
+				_stageSelectItems = menu.StageSelectItems,
+				_settingItems = menu.SettingItems,
+				_rtaCheckbox = menu.Rta,
 			});
-			VolumeButtons(settingItems, volumes, title.MusicVolumeChanged, title.SoundEffectVolumeChanged);
-			Host.Clicks[rta.gameObject] = title.RtaToggleChanged;
+			VolumeButtons(menu.SettingItems, menu.Volumes, title.MusicVolumeChanged, title.SoundEffectVolumeChanged);
+			Host.Clicks[menu.Rta.gameObject] = title.RtaToggleChanged;
 		}
 
 		/// <summary>The + and - buttons beside each volume: they step the control, then the menu saves and applies it.</summary>
