@@ -46,7 +46,11 @@ namespace Example
 			{
 				File.Copy(Path.Combine(AppContext.BaseDirectory, "puppet.sh"), Path.Combine(here, (string)path.GetValue(helper)), true);
 			}
-			File.Copy(Path.Combine(AppContext.BaseDirectory, "move_window.exe"), Path.Combine(here, "move_window.exe"), true);
+			var moveWindow = Path.Combine(AppContext.BaseDirectory, "move_window.exe");
+			if (Path.GetFullPath(moveWindow) != Path.Combine(here, "move_window.exe"))
+			{
+				File.Copy(moveWindow, Path.Combine(here, "move_window.exe"), true);
+			}
 		}
 
 		public static void Command(string line)
