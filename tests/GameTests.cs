@@ -40,7 +40,7 @@ namespace Tests
 		{
 			// Hint2 is pressed while still disabled: held as long as Hint1, it must stay locked. The
 			// game's window reaches past the screen's right edge, so the switch leaves it where it is.
-			Start("Game", "wait 0.02", "window UnityWndClass SexyMW 700 0 1280 768", "down Hint2", "down Hint1");
+			Start("Game", "wait 0.02", $"window UnityWndClass {Constant.ApplicationName} 700 0 1280 768", "down Hint2", "down Hint1");
 			var pushed = Run("stomp", "wait 1.9");
 			Assert.Contains("se se_switch_pushed", pushed);
 			Assert.DoesNotContain("se_switch_released", pushed);
