@@ -76,16 +76,14 @@ namespace MoreMountains.CorgiEngine
 		public CharacterTypes CharacterType = CharacterTypes.Player;
 		public bool UseDefaultMecanim = true;
 		public bool IsFacingRight { get; set; } = true;
-		public bool Frozen { get; private set; }
 		public Tools.MMStateMachine<CharacterStates.MovementStates> MovementState = new Tools.MMStateMachine<CharacterStates.MovementStates>();
 
-		public void Freeze() => Frozen = true;
+		public void Freeze() { }
 	}
 
 	public class CharacterPause : MonoBehaviour
 	{
-		public bool Paused { get; private set; }
-		public void PauseCharacter() => Paused = true;
+		public void PauseCharacter() { }
 	}
 
 	public class AIWalk : MonoBehaviour

@@ -203,8 +203,6 @@ namespace UnityEngine
 		public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
 		public Vector3 localEulerAngles { get; set; }
 		public Transform parent { get => _parent; set => SetParent(value); }
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 
 		/// <summary>Positions are kept in world space, so a new parent leaves the object where it is.</summary>
 		public void SetParent(Transform parent)
