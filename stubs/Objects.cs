@@ -40,9 +40,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object
 			=> Engine.Instantiate(original, null, null);
 
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-			=> Engine.Instantiate(original, position, null);
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
 			=> Engine.Instantiate(original, position, parent);
 	}
