@@ -21,6 +21,7 @@ public class Ending : MonoBehaviour
 	private GameObject _creditText;
 
 	private bool _showNext;
+	private bool _decided;
 
 	private void Awake()
 	{
@@ -48,12 +49,16 @@ public class Ending : MonoBehaviour
 	/// </summary>
 	private void HandleInput()
 	{
+		// Once back to the title is chosen, input stops: no page turns and no second fade starts.
+		if (_decided)
+		{
+			return;
+		}
 		if (Input.GetButtonDown("Submit") || Input.GetMouseButtonDown(0))
 		{
 			_showNext = true;
 		}
 
-		// Cancel can run while PlayEnding is still going, starting a second fade out.
 		if (Input.GetKeyDown(KeyCode.Escape) || Input.GetButtonDown("Cancel") || Input.GetButtonDown("Player1_Pause"))
 		{
 			StartCoroutine(BacktoTitle());
@@ -97,6 +102,7 @@ public class Ending : MonoBehaviour
 
 	private IEnumerator BacktoTitle()
 	{
+		_decided = true;
 		yield return new WaitForSeconds(0.3f);
 		StartCoroutine(_sceneFader.FadeOut("SexyTitle", 0.3f));
 	}

@@ -240,7 +240,7 @@ public class Gallery : MonoBehaviour
 	void HandleClickInputs()
 	{
 		bool mouseLeftButtonUp = Input.GetMouseButtonUp(0);
-		if (!mouseLeftButtonUp)
+		if (decided || !mouseLeftButtonUp)
 		{
 			return;
 		}
@@ -254,7 +254,7 @@ public class Gallery : MonoBehaviour
 				{
 					BackToTitle();
 				}
-				else
+				else if (_galleryButtons.Exists(x => RectTransformUtility.RectangleContainsScreenPoint(x.GetComponent<RectTransform>(), mousePosition)))
 				{
 					GallerySelected();
 				}
@@ -349,6 +349,7 @@ public class Gallery : MonoBehaviour
 
 	private void BackToTitle()
 	{
+		decided = true;
 		StartCoroutine(ChangeSceneTo("SexyTitle"));
 	}
 

@@ -244,9 +244,9 @@ public class GameController : MonoBehaviour
 			return;
 		}
 
-		// Assumes a previous position exists; window motion in pixels becomes ball motion in world
+		// The first position seen moves nothing; window motion in pixels becomes ball motion in world
 		// units, opposite in direction.
-		var dx = position.Value.x - _previousWindowPosition.Value.x;
+		var dx = position.Value.x - _previousWindowPosition.GetValueOrDefault(position.Value).x;
 
 		foreach(var item in this.StageManager.Enemies)
 		{

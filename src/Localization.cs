@@ -53,7 +53,6 @@ public class Localization : MonoBehaviour
                 continue;
             }
             string languageName = Path.GetFileNameWithoutExtension(path);
-            _languages.Add(languageName);
 
             LeanLanguage leanLanguage = new GameObject(languageName).AddComponent<LeanLanguage>();
             leanLanguage.transform.parent = LeanLocalization.transform;
@@ -63,6 +62,7 @@ public class Localization : MonoBehaviour
                 Destroy(leanLanguage.gameObject);
                 continue;
             }
+            _languages.Add(languageName);
             LeanLanguageCSV leanLanguageCSV = new GameObject("CSV-" + languageName).AddComponent<LeanLanguageCSV>();
             leanLanguageCSV.transform.parent = LeanLocalization.transform;
             leanLanguageCSV.Language = languageName;
@@ -192,8 +192,8 @@ public class Localization : MonoBehaviour
     }
 
     /// <summary>
-    /// The last character is always dropped as the closing quote. "Start","Begin" and Start,"Begin"
-    /// both give Start,Begin.
+    /// A quoted second column loses its closing quote, the last character. "Start","Begin",
+    /// Start,"Begin" and "Start",Begin all give Start,Begin.
     /// </summary>
     private string RemoveQuotation(string line, char quotation1st, char quotation2nd)
     {
@@ -207,6 +207,8 @@ public class Localization : MonoBehaviour
                 char c = line[contentsStart];
                 if (c == '\\')
                 {
+                    // Skips the escaped character too, so an escaped quote does not end the column.
+                    contentsStart++;
                     continue;
                 }
                 if (c == quotation1st)
@@ -221,6 +223,11 @@ public class Localization : MonoBehaviour
         {
             contentsStart = line.IndexOf(',');
             firstColumn = line.Substring(0, contentsStart);
+        }
+        // An unquoted second column is the rest of the line after the comma.
+        if (quotation2nd != '\"' && quotation2nd != '\'')
+        {
+            return firstColumn + "," + line.Substring(contentsStart + 1);
         }
         // 開始位置に移動
         for (; contentsStart < line.Length; contentsStart++)

@@ -63,7 +63,12 @@ public class PuppetMaster
     {
         _connection?.Close();
         _connection = null;
-        _process?.Kill();
+        // A helper that has already exited is only released, as Kill would throw on it.
+        if (IsPuppetActive)
+        {
+            _process.Kill();
+        }
+        _process?.Dispose();
         _process = null;
     }
 
@@ -79,6 +84,7 @@ public class PuppetMaster
             if (_process.HasExited)
             {
                 // Clears an exited process so later checks and KillProcess skip it.
+                _process.Dispose();
                 _process = null;
                 return false;
             }

@@ -60,8 +60,12 @@ public class SceneFader : MonoBehaviour
             _fadeImage.enabled = true;
         }
 
-        var firstVolume = _MMSoundManager.GetTrackVolume(MMSoundManager.MMSoundManagerTracks.Master, false);
-        _MMSoundManager.SetVolumeMaster(firstVolume);
+        float firstVolume = 0f;
+        if (_MMSoundManager != null)
+        {
+            firstVolume = _MMSoundManager.GetTrackVolume(MMSoundManager.MMSoundManagerTracks.Master, false);
+            _MMSoundManager.SetVolumeMaster(firstVolume);
+        }
 
         float elapsed = 0f;
         while (elapsed < totalTime)

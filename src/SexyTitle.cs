@@ -318,7 +318,8 @@ public class SexyTitle : MonoBehaviour
 
     private void HandleClickInputs()
     {
-        if (!Input.GetMouseButtonUp(0))
+        // As with the keys, a choice already made stops the mouse too.
+        if (decided || !Input.GetMouseButtonUp(0))
         {
             return;
         }
@@ -562,6 +563,7 @@ public class SexyTitle : MonoBehaviour
 
     public void GalleryButtonClicked()
     {
+        decided = true;
         StartCoroutine(ChangeSceneTo("Gallery"));
     }
 

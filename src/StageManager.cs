@@ -155,7 +155,7 @@ public class StageManager : SerializedMonoBehaviour
             Destroy(b);
         }
         stageTiles.Clear();
-        // Enemies, coins and the key are not tracked here, so they survive a reload.
+        // Enemies, coins and the key go with the tiles; the owner sets a new Enemies list before Load.
         platformBlocks.Clear();
     }
     public void Load(string path)
@@ -190,6 +190,7 @@ public class StageManager : SerializedMonoBehaviour
         PlaceBlocks(data.RightBorder, PlatformPrefabs[Platform.RightBorder]);
         // Key must exist in the map; the goal watches this object to decide when to open.
         var key = PlaceKey(data.Key, PlatformPrefabs[Platform.Key]);
+        stageTiles.Add(key);
         LevelGoal.GetComponent<LevelGoal>().KeyItem = key;
 
         PlaceCoins(data.Coin, PlatformPrefabs[Platform.Coins]);
@@ -229,7 +230,7 @@ public class StageManager : SerializedMonoBehaviour
         }
         foreach (var grid in grids)
         {
-            Instantiate(prefab, new Vector3(grid.x * 1f, grid.y * 0.75f + 0.5f, 0), Quaternion.identity, tilesParent.transform);
+            stageTiles.Add(Instantiate(prefab, new Vector3(grid.x * 1f, grid.y * 0.75f + 0.5f, 0), Quaternion.identity, tilesParent.transform));
         }
     }
     private void PlaceEnemies(List<YamlMapData.EnemyGrid> enemyGrids)
@@ -244,6 +245,7 @@ public class StageManager : SerializedMonoBehaviour
             // Enemies are raised half a cell height, 0.375, and are not parented under Tiles.
             enemyObject.transform.position = FixedGrid(enemy.Grid) + Vector3.up * 0.75f * 0.5f;
             Enemies.Add(enemyObject);
+            stageTiles.Add(enemyObject);
         }
     }
     private void DrawImageTiles(List<ImageTile> tiles, List<Sprite> sprites)

@@ -42,6 +42,7 @@ public class TcpipConnection
 		}
 		catch(SocketException)
 		{
+			s.Close();
 			return false;
 		}
 
@@ -51,6 +52,7 @@ public class TcpipConnection
 			ErrorMessage = "connected.";
 			return true;
 		}
+		s.Close();
 		return false;
 	}
 	public bool Open()

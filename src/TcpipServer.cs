@@ -47,6 +47,7 @@ public class TcpipServer
 			acceptSocket.Blocking = false;
 			Socket sock = acceptSocket.Accept();
 			// The accepted socket is used with blocking calls by TcpipConnection.
+			sock.Blocking = true;
 			acceptSocket.Blocking = true;
 			return new TcpipConnection(sock);
 		}

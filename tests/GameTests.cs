@@ -36,6 +36,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LoadingAnotherStageReplacesTheCoinsKeyAndEnemiesOfTheFirst()
+		{
+			Start("Game", "wait 0.02");
+			var stage = GameObject.Find("StageManager").GetComponent<StageManager>();
+			stage.Enemies = new List<GameObject>();
+			stage.Load("StageData/stage_02");
+			var loaded = Run("wait 0.02", "objects Coins(Clone)", "objects Key(Clone)", "objects DamageBall(Clone)", "objects Snake(Clone)");
+			Assert.Equal((5, 1, 0, 0), (Count(loaded, "Coins(Clone) "), Count(loaded, "Key(Clone) "), Count(loaded, "DamageBall(Clone) "), Count(loaded, "Snake(Clone) ")));
+			Assert.Contains("Coins(Clone) (2, 3.5, 0)", loaded);
+		}
+
+		[Fact]
 		public void HintsUnlockInAChainTheSwitchReleasesAfterTwoSecondsAndTheEscapeHelpAfterFive()
 		{
 			// Hint2 is pressed while still disabled: held as long as Hint1, it must stay locked. The
@@ -70,6 +82,14 @@ namespace Tests
 			Assert.Equal(-423, Desktop.Desktop[0].Left); // (int)(-500 + 76.8)
 			Assert.Contains("DamageBall(Clone) (13.51, 1.13, 0)", nudged);
 			Assert.Contains("DamageBall(Clone) (19.51, 1.88, 0)", nudged);
+
+			// No game window yet when the stage starts: the first one seen moves nothing.
+			Desktop.Desktop.Clear();
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
+			var late = Run("wait 0.02", $"window UnityWndClass {Constant.ApplicationName} 0 0 1280 768", "wait 0.02",
+				$"window UnityWndClass {Constant.ApplicationName} -500 0 1280 768", "wait 0.02", "objects DamageBall(Clone)");
+			Assert.Contains("DamageBall(Clone) (14.51, 1.13, 0)", late);
+			Assert.DoesNotContain("exception", late);
 		}
 
 		[Fact]

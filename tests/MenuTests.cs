@@ -51,6 +51,11 @@ namespace Tests
 			Assert.Equal(0f, Volume(Track.Master));
 			Run("wait 0.02");
 			Assert.Equal(1f, Volume(Track.Master));
+
+			// A fader with no sound manager still fades and loads the next scene.
+			var fader = new GameObject("Fader").AddComponent<SceneFader>();
+			fader.StartCoroutine(fader.FadeOut("SexyTitle", 0.1f));
+			Assert.Contains("scene SexyTitle", Run("wait 0.15"));
 		}
 
 		[Fact]
@@ -74,6 +79,9 @@ namespace Tests
 			Assert.Contains("quit", Run("press Submit"));
 			Start("SexyTitle", "wait 0.02");
 			Assert.Contains("scene Gallery", Run("click GalleryButton", "wait 0.65"));
+			// A second click during the fade starts nothing more.
+			var twice = Start("SexyTitle", "wait 0.02", "click StartButton", "wait 0.1", "click StartButton", "wait 0.65");
+			Assert.Equal((1, 1), (Count(twice, "se se_decide"), Count(twice, "scene Game")));
 		}
 
 		[Fact]

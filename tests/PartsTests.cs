@@ -119,6 +119,7 @@ namespace Tests
 				"Spaced, Value",
 				"Blank,  ",
 				"Lines,one\\ntwo",
+				"\"Unquoted\",second",
 			});
 			File.WriteAllText(Path.Combine(folder, "Bad.txt"), "#x,y\nQuoted,bad\n");
 			var go = new GameObject("Localization");
@@ -131,6 +132,7 @@ namespace Tests
 			Assert.Equal("a, b", Localization.Text("Quoted"));
 			Assert.Equal("Value", Localization.Text("Spaced"));
 			Assert.Equal("one\ntwo", Localization.Text("Lines"));
+			Assert.Equal("second", Localization.Text("Unquoted"));
 			Assert.Equal("Comment", Localization.Text("Comment"));
 			Assert.Equal("Blank", Localization.Text("Blank"));
 			Assert.Equal("Missing", Localization.Text("Missing"));
