@@ -65,8 +65,8 @@ public class Gallery : MonoBehaviour
 	private MenuState _menuState;
 
 	private bool decided = false;
-	private int _rowCount;
-	private int _columnCount;
+	private int _row;
+	private int _column;
 
 	private void Awake()
 	{
@@ -183,7 +183,7 @@ public class Gallery : MonoBehaviour
 			{
 				case MenuState.Selecting:
 					// Row 2 is the back button; rows 0 and 1 are image rows.
-					if(_rowCount < 2)
+					if(_row < 2)
 					{
 						GallerySelected();
 					}
@@ -216,8 +216,8 @@ public class Gallery : MonoBehaviour
 	{
 		var currentSelection = _galleryButtons.FindIndex(x => x.isOn);
 		// Resyncs the cursor from the toggled button, e.g. index 4 gives row 1, column 1.
-		_rowCount = currentSelection / 3;
-		_columnCount = currentSelection % 3;
+		_row = currentSelection / 3;
+		_column = currentSelection % 3;
 
 		// Only unlocked stages show an image; others play the error sound.
 		if (_galleryImageExists.Contains(currentSelection))
@@ -280,16 +280,16 @@ public class Gallery : MonoBehaviour
 		_soundManager.PlaySE(_errorSound, 1f);
 	}
 
-	private void MoveCursor(int yy, int xx)
+	private void MoveCursor(int moveY, int moveX)
 	{
 		// Repeat wraps rows 0..2 in both directions, e.g. row 0 moving up goes to row 2.
-		_rowCount = (int)Mathf.Repeat(_rowCount + yy, 3);
-		bool backButtonSelected = _rowCount == 2;
+		_row = (int)Mathf.Repeat(_row + moveY, 3);
+		bool backButtonSelected = _row == 2;
 
 		// On the back button row the column is kept, so moving back up returns to the same column.
 		if(!backButtonSelected)
 		{
-			_columnCount = (int)Mathf.Repeat(_columnCount + xx, 3);
+			_column = (int)Mathf.Repeat(_column + moveX, 3);
 		}
 
 		if (!backButtonSelected)
@@ -314,7 +314,7 @@ public class Gallery : MonoBehaviour
 	private int SelectedGalleryIndex()
 	{
 		// Row-major index with three columns, e.g. row 1, column 2 gives 5.
-		return 3 * _rowCount + _columnCount;
+		return 3 * _row + _column;
 	}
 
 	AxisState UpdateAxisState(string axisName)

@@ -37,7 +37,7 @@ public class Localization : MonoBehaviour
             return;
         }
         _initialized = true;
-        // The release directory's file comes first in the joined text unless AddAddtionalDirectory
+        // The release directory's file comes first in the joined text unless AddAdditionalDirectory
         // ran before this.
         _additionalDirectories.Add(_releaseLanguagesDirectory);
 
@@ -109,7 +109,7 @@ public class Localization : MonoBehaviour
         return _languageName[language];
     }
 
-    public void AddAddtionalDirectory(string directory)
+    public void AddAdditionalDirectory(string directory)
     {
         _additionalDirectories.Add(directory);
     }

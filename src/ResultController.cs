@@ -296,14 +296,14 @@ public class ResultController : MonoBehaviour
         // origin is at the bottom-left. Reading has to wait for the end of the frame so the frame
         // has finished rendering.
         var size = new Vector2Int(215, 245);
-        var _x = Screen.width - size.x;
-        var _y = Screen.height - size.y;
-        var _texture = new Texture2D(size.x - 1, size.y - 1, TextureFormat.RGB24, false);
+        var x = Screen.width - size.x;
+        var y = Screen.height - size.y;
+        var texture = new Texture2D(size.x - 1, size.y - 1, TextureFormat.RGB24, false);
         yield return new WaitForEndOfFrame();
-        _texture.ReadPixels(new Rect(_x, _y, size.x - 1, size.y - 1), 0, 0);
-        _texture.Apply();
-        var png = _texture.EncodeToPNG();
-        Object.Destroy(_texture);
+        texture.ReadPixels(new Rect(x, y, size.x - 1, size.y - 1), 0, 0);
+        texture.Apply();
+        var png = texture.EncodeToPNG();
+        Object.Destroy(texture);
         File.WriteAllBytes(path, png);
     }
 }

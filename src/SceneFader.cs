@@ -14,8 +14,8 @@ public class SceneFader : MonoBehaviour
     public MMSoundManager _MMSoundManager;
     [SerializeField]
     private SoundManager _soundManager;
-    private bool _isFagind = false;
-    public bool IsFading { get { return _isFagind; } }
+    private bool _isFading = false;
+    public bool IsFading { get { return _isFading; } }
 
     /// <summary>
     /// Alpha falls from 1 toward 0 by Time.deltaTime; a totalTime of zero or less clears at once.
@@ -23,7 +23,7 @@ public class SceneFader : MonoBehaviour
     /// </summary>
     public IEnumerator FadeIn(float totalTime)
     {
-        _isFagind = true;
+        _isFading = true;
         if(_fadeImage != null)
         {
             _fadeImage.enabled = true;
@@ -46,7 +46,7 @@ public class SceneFader : MonoBehaviour
             _fadeImage.color = Color.clear;
             _fadeImage.enabled = false;
         }
-        _isFagind = false;
+        _isFading = false;
     }
 
     /// <summary>
@@ -54,7 +54,7 @@ public class SceneFader : MonoBehaviour
     /// </summary>
     public IEnumerator FadeOut(string nextScene, float totalTime)
     {
-        _isFagind = true;
+        _isFading = true;
         if (_fadeImage != null)
         {
             _fadeImage.enabled = true;
@@ -103,6 +103,6 @@ public class SceneFader : MonoBehaviour
             SceneManager.LoadScene(nextScene);
         }
         // LoadScene completes on the next frame, so this still clears the flag in the current one.
-        _isFagind = false;
+        _isFading = false;
     }
 }

@@ -390,7 +390,7 @@ public class SexyTitle : MonoBehaviour
         StartCoroutine(PlayStage());
     }
 
-    private void ChangeStageNumber(int xx)
+    private void ChangeStageNumber(int moveX)
     {
         // Only row 0 holds the stage toggles. Row 1 is the back entry.
         if (_menuIndex >= 1)
@@ -399,7 +399,7 @@ public class SexyTitle : MonoBehaviour
         }
         // Cycles between the first two stage toggles only. From 0 with -1, Repeat(-1, 2) = 1. If
         // no toggle is on, FindIndex gives -1, so +1 lands on 0.
-        var stageNumber = (int)Mathf.Repeat(_stageNumberToggles.FindIndex(x => x.isOn) + xx, 2);
+        var stageNumber = (int)Mathf.Repeat(_stageNumberToggles.FindIndex(x => x.isOn) + moveX, 2);
         _stageNumberToggles[stageNumber].isOn = true;
     }
 
@@ -413,7 +413,7 @@ public class SexyTitle : MonoBehaviour
         }
     }
 
-    private void ChangeVolumeValue(int xx)
+    private void ChangeVolumeValue(int moveX)
     {
         // Rows 0 and 1 index straight into _volumeControls (music, then sound effects). Row 2 is
         // the back entry.
@@ -421,7 +421,7 @@ public class SexyTitle : MonoBehaviour
         {
             return;
         }
-        _volumeControls[_menuIndex].AddVolumeCount(xx);
+        _volumeControls[_menuIndex].AddVolumeCount(moveX);
         // Both values are saved on every step, so the stored volumes always match the controls.
         SaveDataHolder.MusicVolume = _volumeControls[0].Volume;
         SaveDataHolder.SoundEffectsVolume = _volumeControls[1].Volume;
@@ -497,9 +497,9 @@ public class SexyTitle : MonoBehaviour
         }
     }
 
-    private void MoveButtonSelected(int yy, List<Toggle> buttons)
+    private void MoveButtonSelected(int moveY, List<Toggle> buttons)
     {
-        _menuIndex += yy;
+        _menuIndex += moveY;
         // Wraps in both directions for steps no larger than the list. With 5 items, index 0 plus
         // -1 gives (-1 + 5) % 5 = 4. A step of 0 just reselects the current row and redraws the
         // cursor.

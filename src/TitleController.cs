@@ -344,12 +344,12 @@ public class TitleController : MonoBehaviour
         StartCoroutine(PlayStage());
     }
 
-    private void ChangeStageNumber(int xx)
+    private void ChangeStageNumber(int moveX)
     {
         if (_menuIndex >= 1) return;
 
         // ステージ数をループさせる
-        var newStage = (int)Mathf.Repeat(StageNumberToggles.FindIndex(x => x.isOn) + xx, 2);
+        var newStage = (int)Mathf.Repeat(StageNumberToggles.FindIndex(x => x.isOn) + moveX, 2);
         StageNumberToggles[newStage].isOn = true;
     }
 
@@ -361,12 +361,12 @@ public class TitleController : MonoBehaviour
         }
     }
 
-    private void ChangeVolumeValue(int xx)
+    private void ChangeVolumeValue(int moveX)
     {
         if (_menuIndex >= 2) return;
 
         var volumeControl = VolumeControls[_menuIndex];
-        volumeControl.AddVolumeCount(xx);
+        volumeControl.AddVolumeCount(moveX);
         
         // 表示を更新した場合セーブデータにも書き込む
         SaveDataHolder.MusicVolume = VolumeControls[0].Volume;
@@ -421,19 +421,19 @@ public class TitleController : MonoBehaviour
     /// <summary>
     /// メニュー項目を移動する
     /// </summary>
-    /// <param name="yy">移動量</param>
-    private void MoveButtonSelected(int yy,List<Toggle> buttons)
+    /// <param name="moveY">移動量</param>
+    private void MoveButtonSelected(int moveY,List<Toggle> buttons)
     {
         // Adding Count before the modulo wraps -1 from index 0 to the last item, for example (-1 +
         // 4) % 4 = 3. This holds only for moves no larger than the list size.
-        _menuIndex = _menuIndex + yy;
+        _menuIndex = _menuIndex + moveY;
         // あまりを使ってループさせる
         _menuIndex = ((_menuIndex + buttons.Count) % buttons.Count);
         buttons[_menuIndex].isOn = true;
-        var transparentScale = MenuIcon.transform.parent.localScale.x;
+        var scale = MenuIcon.transform.parent.localScale.x;
         // The icon moves down MenuItemStep per index, scaled by the parent's scale. With a step of
         // 100, index 2 and scale 0.5, it moves 100 units.
-        MenuIcon.transform.position = menuIconFirstPosition + Vector2.down * MenuItemStep * _menuIndex * transparentScale;
+        MenuIcon.transform.position = menuIconFirstPosition + Vector2.down * MenuItemStep * _menuIndex * scale;
     }
 
     private AxisState UpdateAxisState(string axisName)
