@@ -294,8 +294,7 @@ public class Gallery : MonoBehaviour
 
 		if (!backButtonSelected)
 		{
-			var selectedToggleIndex = (int)SelectedGalleryIndex();
-			_galleryButtons[selectedToggleIndex].isOn = true;
+			_galleryButtons[SelectedGalleryIndex()].isOn = true;
 			PlaySelectionChangedSound();
 		}
 

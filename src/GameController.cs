@@ -113,7 +113,7 @@ public class GameController : MonoBehaviour
 	public void ExitScene()
 	{
 		// Indexed by stage number, so LapTimes needs a slot for each stage.
-		global::LapSplit.LapTimes[StageNumber] = System.DateTime.Now;
+		global::LapSplit.LapTimes[StageNumber] = DateTime.Now;
 
 		TearDownStageGimmick();
 

@@ -94,9 +94,7 @@ public class LapSplit : MonoBehaviour
 
     private void ShowCounts(DateTime to)
     {
-        var now = to;
-
-        var total = now - StartDateTime;
+        var total = to - StartDateTime;
         TotalText.text = LapString(total);
         TotalText.gameObject.SetActive(true);
 

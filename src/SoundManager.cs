@@ -55,7 +55,7 @@ public class SoundManager : SerializedMonoBehaviour
         set
         {
            _musicVolumePercent = value;
-            MMSoundManager.Instance.SetVolumeMusic((float)_musicVolumePercent / 100f);
+            MMSoundManager.Instance.SetVolumeMusic(_musicVolumePercent / 100f);
 
         }
     }
@@ -69,7 +69,7 @@ public class SoundManager : SerializedMonoBehaviour
         set
         {
             _seVolumePercent = value;
-            MMSoundManager.Instance.SetVolumeSfx((float)_seVolumePercent / 100f);
+            MMSoundManager.Instance.SetVolumeSfx(_seVolumePercent / 100f);
         }
     }
 

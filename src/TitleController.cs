@@ -207,7 +207,7 @@ public class TitleController : MonoBehaviour
                         MoveButtonSelected(moveY, StageSelectButtons);
                         // The stage number toggles are highlighted only while the cursor is on the
                         // first row (index 0).
-                        StageNumberBackVisible(_menuIndex >= 1 ? false : true);
+                        StageNumberBackVisible(_menuIndex < 1);
                         break;
                     case MenuState.Settings:
                         MoveButtonSelected(moveY, SettingsButtons);
@@ -382,8 +382,8 @@ public class TitleController : MonoBehaviour
     {
         // A 0–10 volume maps to at most 20% for music and 10% for effects. For example, music 7
         // gives 100 * 7 / 10 * 0.2 = 14, and effects 5 gives 5.
-        _soundManager.MusicVolumePercent = (int)(100 * SaveDataHolder.MusicVolume / (float)10 * 0.2f);     // 最大音量20%
-        _soundManager.SeVolumePercent = (int)(100 * SaveDataHolder.SoundEffectsVolume / (float)10 * 0.1f); // 最大音量10%
+        _soundManager.MusicVolumePercent = (int)(100 * SaveDataHolder.MusicVolume / 10f * 0.2f);     // 最大音量20%
+        _soundManager.SeVolumePercent = (int)(100 * SaveDataHolder.SoundEffectsVolume / 10f * 0.1f); // 最大音量10%
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ public class WaterFaller : PuppetMaster
                 }
             }else {
                 // Line format "x,y,True/False"; bool.ToString gives capitalized words.
-                string text = string.Format($"{(int)position.x},{(int)position.y},{falling}\n");
+                string text = $"{(int)position.x},{(int)position.y},{falling}\n";
                 var elapsed = DateTime.Now - _previousSent;
                 // Resends unchanged text every half second, like Send.
                 if (text != _previousText || elapsed > TimeSpan.FromSeconds(0.5))

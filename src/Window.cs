@@ -18,7 +18,7 @@ public static class Window
         // Finds the window by Unity's class name and this title; a renamed build title makes Move
         // a no-op.
         IntPtr hnd = FindWindow("UnityWndClass", "SexyMW");
-        if (hnd != System.IntPtr.Zero) {
+        if (hnd != IntPtr.Zero) {
             MoveWindow(hnd, x, y, width, height, 1);
         }
     }
