@@ -14,7 +14,7 @@ public static class Constant
     public const int MusicSexy = 2;
     public const float FadeSeconds = 0.3f;
     /// <summary>
-    /// Length to which SaveDataHolder pads the completed-stage string.
+    /// The number of stages; SaveDataHolder pads the completed-stage string to this length.
     /// </summary>
     public const int MaxStageNumber = 2;
     public const int MaxStageCoins = 4;

@@ -104,6 +104,6 @@ public class Ending : MonoBehaviour
 	{
 		_decided = true;
 		yield return new WaitForSeconds(0.3f);
-		StartCoroutine(_sceneFader.FadeOut("SexyTitle", 0.3f));
+		StartCoroutine(_sceneFader.FadeOut("SexyTitle", Constant.FadeSeconds));
 	}
 }

@@ -77,7 +77,7 @@ public class Gallery : MonoBehaviour
 	private void Start()
 	{
 		_soundManager.Initialize();
-		_soundManager.PlayMusic(2, 0);
+		_soundManager.PlayMusic(Constant.MusicSexy, 0);
 
 		axisUpDownState = new Dictionary<string, AxisState>();
 		axisLeftRightState = new Dictionary<string, AxisState>();
@@ -93,7 +93,7 @@ public class Gallery : MonoBehaviour
 		}
 
 		// Only stages 0 and 1 unlock images; the remaining buttons stay marked as missing.
-		for (int stageNumber = 0;stageNumber < 2; stageNumber++)
+		for (int stageNumber = 0;stageNumber < Constant.MaxStageNumber; stageNumber++)
 		{
 			var imageItem = _galleryButtons[stageNumber].GetComponent<ImageItem>();
 			bool galleryExists = SaveDataHolder.IsStageCompleted(stageNumber);
@@ -105,7 +105,7 @@ public class Gallery : MonoBehaviour
 		}
 
 		_showFrame.SetActive(false);
-		StartCoroutine(_sceneFader.FadeIn(0.3f));
+		StartCoroutine(_sceneFader.FadeIn(Constant.FadeSeconds));
 	}
 
 	void Update()
@@ -357,6 +357,6 @@ public class Gallery : MonoBehaviour
 		PlayDecideSound();
 		yield return new WaitForSeconds(0.3f);
 
-		StartCoroutine(_sceneFader.FadeOut(sceneName, 0.3f));
+		StartCoroutine(_sceneFader.FadeOut(sceneName, Constant.FadeSeconds));
 	}
 }

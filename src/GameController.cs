@@ -69,7 +69,7 @@ public class GameController : MonoBehaviour
 	void Start()
 	{
 		_soundManager.Initialize();
-		_soundManager.PlayMusic(1, 0);
+		_soundManager.PlayMusic(Constant.MusicGame, 0);
 
 		// Resets the engine point total to zero on stage start.
 		GameManager.AddPoints(-GameManager.Points);
@@ -129,7 +129,7 @@ public class GameController : MonoBehaviour
 		character.GetComponent<Character>().Freeze();
 		CorgiEngineEvent.Trigger(CorgiEngineEventTypes.TogglePause, null);
 
-		StartCoroutine(this.SceneFader.FadeOut("SexyTitle", 0.3f));
+		StartCoroutine(this.SceneFader.FadeOut("SexyTitle", Constant.FadeSeconds));
 	}
 
 	private void HandlePushButton()

@@ -99,7 +99,7 @@ public class LapSplit : MonoBehaviour
         TotalText.gameObject.SetActive(true);
 
         // Only laps 1 and 2 are displayed, so LapTexts needs at least two entries.
-        for (int i = 0; i < 2; ++i)
+        for (int i = 0; i < Constant.MaxStageNumber; ++i)
         {
             if (!LapTimes.ContainsKey(i + 1))
             {

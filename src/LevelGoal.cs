@@ -38,7 +38,7 @@ public class LevelGoal : MonoBehaviour
 
         // Four or more coins count as full only in the scene named "Game"; elsewhere the heart
         // effect stays off.
-        FullPotion = SceneManager.GetActiveScene().name == "Game" && GameController.CurrentCoins >= 4;
+        FullPotion = SceneManager.GetActiveScene().name == "Game" && GameController.CurrentCoins >= Constant.MaxStageCoins;
     }
 
     private bool GoalEnabled

@@ -12,7 +12,7 @@ public class MwLevelManager : LevelManager
         {
             var fixedStageSize = StageManager.FixedGrid(value);
             // Example: a 20x10 stage gives size (20, 7.5) centred at (9.5, 3.75).
-            LevelBounds = new Bounds(fixedStageSize / 2 + Vector3.left * 1f * 0.5f, fixedStageSize);
+            LevelBounds = new Bounds(fixedStageSize / 2 + Vector3.left * Constant.GridRatioX * 0.5f, fixedStageSize);
         }
     }
 }

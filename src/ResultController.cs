@@ -88,7 +88,7 @@ public class ResultController : MonoBehaviour
         int coins = GameController.CurrentCoins;
         // Four or more coins marks the stage as completed. With fewer, _played is set right away
         // so Submit can leave the screen without waiting for the count.
-        if (coins >= 4)
+        if (coins >= Constant.MaxStageCoins)
         {
             SaveDataHolder.AddCompletedStage(currentIndex);
         }
@@ -125,7 +125,7 @@ public class ResultController : MonoBehaviour
         BackToTitleHelp.gameObject.SetActive(false);
 
         var saveLaptimeButtonActive = false;
-        if (GameController.StageNumber >= 2)
+        if (GameController.StageNumber >= Constant.MaxStageNumber)
         {
             LapSplit.StopCount();
             if (LapSplit.Visible)
@@ -160,11 +160,11 @@ public class ResultController : MonoBehaviour
         {
             _showFrame.SetActive(false);
 
-            var isFinal = GameController.StageNumber >= 2;
+            var isFinal = GameController.StageNumber >= Constant.MaxStageNumber;
             var nextScene = isFinal ? "TrialEnding" : "Game";
             // canceled is always true inside this branch, so the four-times-longer fade is never
             // chosen and the fade lasts 0.30 seconds.
-            var duration = 0.30f * (isFinal && !canceled ? 4 : 1);
+            var duration = Constant.FadeSeconds * (isFinal && !canceled ? 4 : 1);
 
             // Input keeps firing on later frames while the fade runs, so this guard makes sure the
             // stage number advances and the fade starts only once.
@@ -200,7 +200,7 @@ public class ResultController : MonoBehaviour
     private IEnumerator AddToTotal(int total, int acquire)
     {
         yield return StartCoroutine(WaitSeconds(0.6f));
-        if (GameController.StageNumber < 2)
+        if (GameController.StageNumber < Constant.MaxStageNumber)
         {
             NextHelp.gameObject.SetActive(true);
         }
@@ -229,7 +229,7 @@ public class ResultController : MonoBehaviour
         Character player = MwLevelManager.Players[0];
         // This uses the same four-coin threshold as completion in Start, so the gallery is shown
         // only for completed stages.
-        if (acquire >= 4)
+        if (acquire >= Constant.MaxStageCoins)
         {
             player.GetComponent<Animator>().SetBool("Hurt", true);
             player.GetComponent<Animator>().SetBool("Acquire", false);
@@ -249,7 +249,7 @@ public class ResultController : MonoBehaviour
             _situationText.text = Localization.Text($"Situation.{GameController.StageNumber}");
             var frameImage = _showFrame.GetComponent<Image>();
             _showFrame.SetActive(true);
-            _soundManager.PlayMusic(2, 1.25f);
+            _soundManager.PlayMusic(Constant.MusicSexy, 1.25f);
 
             const float duration = 1.0f;
             var elapsed = 0.0f;

@@ -79,7 +79,7 @@ public class SexyTitle : MonoBehaviour
         _volumeControls[0].Volume = SaveDataHolder.MusicVolume;
         _volumeControls[1].Volume = SaveDataHolder.SoundEffectsVolume;
 
-        _soundManager.PlayMusic(0, 0);
+        _soundManager.PlayMusic(Constant.MusicTitle, 0);
 
         _versionText.text = "Ver." + Application.version;
 
@@ -105,7 +105,7 @@ public class SexyTitle : MonoBehaviour
 
         var allCompleted = true;
         // The timer checkbox appears only after both stages are cleared.
-        for (var i = 0; i < 2; i++)
+        for (var i = 0; i < Constant.MaxStageNumber; i++)
         {
             if(SaveDataHolder.IsStageCompleted(i) == false)
             {
@@ -399,7 +399,7 @@ public class SexyTitle : MonoBehaviour
         }
         // Cycles between the first two stage toggles only. From 0 with -1, Repeat(-1, 2) = 1. If
         // no toggle is on, FindIndex gives -1, so +1 lands on 0.
-        var stageNumber = (int)Mathf.Repeat(_stageNumberToggles.FindIndex(x => x.isOn) + moveX, 2);
+        var stageNumber = (int)Mathf.Repeat(_stageNumberToggles.FindIndex(x => x.isOn) + moveX, Constant.MaxStageNumber);
         _stageNumberToggles[stageNumber].isOn = true;
     }
 
@@ -434,8 +434,8 @@ public class SexyTitle : MonoBehaviour
         // Volume is scaled to a percent and then cut down, and the int cast truncates. A stored
         // music volume of 5 gives 100*5/10*0.2 = 10 percent, and a sound effect volume of 5 gives
         // 5. Music at 3 gives 6.
-        _soundManager.MusicVolumePercent = (int)(100f * SaveDataHolder.MusicVolume / 10f * 0.2f);
-        _soundManager.SeVolumePercent = (int)(100f * SaveDataHolder.SoundEffectsVolume / 10f * 0.1f);
+        _soundManager.MusicVolumePercent = (int)(100f * SaveDataHolder.MusicVolume / 10f * Constant.AdjustMusicVolumeRatio);
+        _soundManager.SeVolumePercent = (int)(100f * SaveDataHolder.SoundEffectsVolume / 10f * Constant.AdjustSeVolumeRatio);
     }
 
     private void PlayDecideSound()
@@ -537,7 +537,7 @@ public class SexyTitle : MonoBehaviour
         // Gives the decide sound 0.3 s before the 0.3 s fade begins.
         yield return new WaitForSeconds(0.3f);
 
-        StartCoroutine(_sceneFader.FadeOut(sceneName, 0.3f));
+        StartCoroutine(_sceneFader.FadeOut(sceneName, Constant.FadeSeconds));
     }
 
     private IEnumerator PlayStage()

@@ -122,7 +122,7 @@ public class StageManager : SerializedMonoBehaviour
     /// </summary>
     public static Vector3 FixedGrid(Vector3 value)
     {
-        return new Vector3(value.x * 1f, value.y * 0.75f, value.z);
+        return new Vector3(value.x * Constant.GridRatioX, value.y * Constant.GridRatioY, value.z);
     }
     /// <summary>
     /// Reads the first platform block, so it throws when no platform blocks exist.
@@ -166,7 +166,7 @@ public class StageManager : SerializedMonoBehaviour
 
         // Centres the camera on the stage, matching MwLevelManager.StageSize's half-cell left
         // shift.
-        Camera.main.transform.position = FixedGrid(data.StageSize) / 2 + Vector3.left * 1f * 0.5f + Constant.CameraOffset;
+        Camera.main.transform.position = FixedGrid(data.StageSize) / 2 + Vector3.left * Constant.GridRatioX * 0.5f + Constant.CameraOffset;
         MwLevelManager.StageSize = data.StageSize;
 
         LevelStart.transform.position = FixedGrid(data.Start);
@@ -209,7 +209,7 @@ public class StageManager : SerializedMonoBehaviour
         }
         foreach (var grid in grids)
         {
-            var block = Instantiate(prefab, new Vector3(grid.x * 1f, grid.y * 0.75f, 0), Quaternion.identity, tilesParent.transform);
+            var block = Instantiate(prefab, new Vector3(grid.x * Constant.GridRatioX, grid.y * Constant.GridRatioY, 0), Quaternion.identity, tilesParent.transform);
             stageTiles.Add(block);
             if (isPlatformBlock)
             {
@@ -220,7 +220,7 @@ public class StageManager : SerializedMonoBehaviour
     private GameObject PlaceKey(SerializeTypes.SVector2 grid, GameObject prefab)
     {
         // Raised half a unit so items sit on top of the cell rather than in it.
-        return Instantiate(prefab, new Vector3(grid.x * 1f, grid.y * 0.75f + 0.5f, 0), Quaternion.identity, tilesParent.transform);
+        return Instantiate(prefab, new Vector3(grid.x * Constant.GridRatioX, grid.y * Constant.GridRatioY + 0.5f, 0), Quaternion.identity, tilesParent.transform);
     }
     private void PlaceCoins(List<SerializeTypes.SVector2> grids, GameObject prefab)
     {
@@ -230,7 +230,7 @@ public class StageManager : SerializedMonoBehaviour
         }
         foreach (var grid in grids)
         {
-            stageTiles.Add(Instantiate(prefab, new Vector3(grid.x * 1f, grid.y * 0.75f + 0.5f, 0), Quaternion.identity, tilesParent.transform));
+            stageTiles.Add(Instantiate(prefab, new Vector3(grid.x * Constant.GridRatioX, grid.y * Constant.GridRatioY + 0.5f, 0), Quaternion.identity, tilesParent.transform));
         }
     }
     private void PlaceEnemies(List<YamlMapData.EnemyGrid> enemyGrids)
@@ -243,7 +243,7 @@ public class StageManager : SerializedMonoBehaviour
         {
             var enemyObject = Instantiate(EnemyPrefabs[enemy.Name]);
             // Enemies are raised half a cell height, 0.375, and are not parented under Tiles.
-            enemyObject.transform.position = FixedGrid(enemy.Grid) + Vector3.up * 0.75f * 0.5f;
+            enemyObject.transform.position = FixedGrid(enemy.Grid) + Vector3.up * Constant.GridRatioY * 0.5f;
             Enemies.Add(enemyObject);
             stageTiles.Add(enemyObject);
         }

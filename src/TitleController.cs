@@ -125,7 +125,7 @@ public class TitleController : MonoBehaviour
         VolumeControls[0].Volume = SaveDataHolder.MusicVolume;
         VolumeControls[1].Volume = SaveDataHolder.SoundEffectsVolume;
 
-        _soundManager.PlayMusic(0);
+        _soundManager.PlayMusic(Constant.MusicTitle);
 
         VersionText.text = "Ver." + Application.version;
         StageManager.Load(Path.Combine("StageData", "title"));
@@ -349,7 +349,7 @@ public class TitleController : MonoBehaviour
         if (_menuIndex >= 1) return;
 
         // ステージ数をループさせる
-        var newStage = (int)Mathf.Repeat(StageNumberToggles.FindIndex(x => x.isOn) + moveX, 2);
+        var newStage = (int)Mathf.Repeat(StageNumberToggles.FindIndex(x => x.isOn) + moveX, Constant.MaxStageNumber);
         StageNumberToggles[newStage].isOn = true;
     }
 
@@ -382,8 +382,8 @@ public class TitleController : MonoBehaviour
     {
         // A 0–10 volume maps to at most 20% for music and 10% for effects. For example, music 7
         // gives 100 * 7 / 10 * 0.2 = 14, and effects 5 gives 5.
-        _soundManager.MusicVolumePercent = (int)(100 * SaveDataHolder.MusicVolume / 10f * 0.2f);     // 最大音量20%
-        _soundManager.SeVolumePercent = (int)(100 * SaveDataHolder.SoundEffectsVolume / 10f * 0.1f); // 最大音量10%
+        _soundManager.MusicVolumePercent = (int)(100 * SaveDataHolder.MusicVolume / 10f * Constant.AdjustMusicVolumeRatio);     // 最大音量20%
+        _soundManager.SeVolumePercent = (int)(100 * SaveDataHolder.SoundEffectsVolume / 10f * Constant.AdjustSeVolumeRatio); // 最大音量10%
     }
 
     /// <summary>

@@ -27,7 +27,7 @@ public class TrialEnding : MonoBehaviour
     private void Start()
     {
         _soundManager.Initialize();
-        StartCoroutine(_sceneFader.FadeIn(0.3f));
+        StartCoroutine(_sceneFader.FadeIn(Constant.FadeSeconds));
     }
 
     void Update()
@@ -55,6 +55,6 @@ public class TrialEnding : MonoBehaviour
 
     IEnumerator BacktoTitle()
     {
-        yield return _sceneFader.FadeOut("SexyTitle", 0.3f);
+        yield return _sceneFader.FadeOut("SexyTitle", Constant.FadeSeconds);
     }
 }
